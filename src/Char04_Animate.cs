@@ -1,0 +1,27 @@
+using DG.Tweening;
+using SgLib;
+using UnityEngine;
+
+public class Char04_Animate : MonoBehaviour
+{
+    void Awake()
+    {
+    }
+
+    void Update()
+    {
+    }
+
+
+    void OnEnable()
+    {
+        // Relative yoyo loop bobs 20 units up and back forever.
+        GetComponent<RectTransform>().DOAnchorPosY(20, 2).SetRelative().SetEase(Ease.InOutSine).SetLoops(-1, LoopType.Yoyo);
+    }
+
+    void OnDisable()
+    {
+        // Kills the looping tween so re-enabling does not stack another one.
+        GetComponent<RectTransform>().DOKill();
+    }
+}

@@ -1,0 +1,135 @@
+using DarkTonic.MasterAudio;
+using d4160;
+using I2.Loc;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class crosspromotion : MonoBehaviour
+{
+    
+    [Header("Runtime")]
+    public bool Closing = false;
+
+    [Header("Editor")]
+    public CanvasGroup CrossGroup;
+    
+    [Header("Config")]
+    public string UpdateUrl = "http://www.promo-host.example/crosspromotion/";
+    public string Email;
+    public string FacebookURL;
+    public string TwitterURL;
+
+    // Use this for initialization
+    void Start ()
+    {
+        // Runs on Main.main rather than on this component, so Close() destroying this scene's
+        // objects does not stop the download.
+        Main.main.StartCoroutine(UpdateCrossPromotion());
+    }
+	
+	// Update is called once per frame
+	void Update ()
+    {
+        if (Closing)
+        {
+            // Fades at 2 per second, so a full panel goes from alpha 1 to 0 in about half a
+            // second.
+            CrossGroup.alpha -= Time.deltaTime * 2f;
+        }
+
+        if (CrossGroup.alpha < 0f)
+        {
+            CrossGroup.gameObject.SetActive(false);
+        }
+    }
+
+    public void SendEmail()
+    {
+        SendMailCrossPlatform.SendEmail(Email, Application.productName, string.Empty);
+        MasterAudio.PlaySound("sfx-click");
+    }
+
+    public void Facebook()
+    {
+        Application.OpenURL(FacebookURL);
+        MasterAudio.PlaySound("sfx-click");
+    }
+
+    public void Twitter()
+    {
+        Application.OpenURL(TwitterURL);
+        MasterAudio.PlaySound("sfx-click");
+    }
+
+    public void Close()
+    {
+        Closing = true;
+        MasterAudio.PlaySound("sfx-click");
+        LoadingScreen.LoadLevel("mainmenu");
+    }
+
+    public IEnumerator UpdateCrossPromotion()
+    {
+        //Create Directory
+        cross_games Games = new cross_games();
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "crosspromotion/"));
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "crosspromotion/avatar"));
+
+        WWW www = new WWW ( UpdateUrl + "games.txt" );
+
+        yield return www;
+        string _loadData = www.text;
+        // The list is parsed before being saved, and the raw bytes are written as they came, so
+        // later launches read the same JSON from persistentDataPath.
+        JsonUtility.FromJsonOverwrite(_loadData, Games);
+
+        var fullPath = Path.Combine(Application.persistentDataPath, "crosspromotion/games.txt");
+
+        //Escrevendo todos bytes
+        File.WriteAllBytes(fullPath, www.bytes);
+
+        var avatarFolder = Path.Combine(Application.persistentDataPath, "crosspromotion/avatar");
+
+        //Baixando todos os avatares
+        foreach (var item in Games.Games)
+        {
+            var imageName = Path.Combine(Application.persistentDataPath, "crosspromotion/avatar/" + item.AvatarImageName);
+
+            // Avatar names come from the downloaded list. A name with ".." or a rooted path can
+            // resolve outside the avatar folder, so such entries are skipped.
+            if (!IsInsideFolder(avatarFolder, imageName))
+            {
+                Debug.LogWarning("CrossPromotion - Ignoring avatar outside folder - " + item.AvatarImageName);
+                continue;
+            }
+
+            //Se o arquivo não existe, faz download
+            if (!File.Exists(imageName))
+            {
+                Debug.Log ( "Downloading - " + UpdateUrl + "/avatar/" + item.AvatarImageName );
+
+                WWW imageDownload = new WWW (UpdateUrl + "/avatar/" + item.AvatarImageName);
+
+                yield return imageDownload;
+
+                //Escrevendo avatar
+                File.WriteAllBytes(imageName, imageDownload.bytes);
+
+                //Dispose - avoid memory leek
+                imageDownload.Dispose();
+            }
+        }
+
+        Debug.Log("CrossPromotion - Update Completed");
+    }
+
+    private static bool IsInsideFolder(string folder, string path)
+    {
+        // The trailing separator stops a sibling such as "avatar2" from matching the prefix of
+        // "avatar".
+        var root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+        return Path.GetFullPath(path).StartsWith(root, System.StringComparison.Ordinal);
+    }
+}
