@@ -1,5 +1,4 @@
 using DG.Tweening;
-using SgLib;
 using UnityEngine;
 
 public class Char04_Animate : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using Lean;
 using I2.Loc;
 
 public class HelpBonusPowerUp : MonoBehaviour

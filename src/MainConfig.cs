@@ -5,7 +5,6 @@ using DG.Tweening;
 using I2.Loc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
-using SgLib;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Analytics;

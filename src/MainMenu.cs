@@ -1,7 +1,6 @@
 using DG.Tweening;
 using DarkTonic.MasterAudio;
 using I2.Loc;
-using SgLib;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -2,7 +2,6 @@ using I2.Loc;
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DarkTonic.MasterAudio;

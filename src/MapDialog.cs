@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 
 public class MapDialogInfo
@@ -19,7 +18,7 @@ public class MapDialogInfo
     public string UnlockItem;
     public bool Alone;
 
-    public MapDialogInfo(string _Tag, int _Char, string _FoundItemToChar = "", string _FoundItemToBook = "", string _UnlockItem = "", int _CharAfterReceiveItem = -1, bool _Alone = false)
+    public MapDialogInfo(string _Tag, int _Char = 1, string _FoundItemToChar = "", string _FoundItemToBook = "", string _UnlockItem = "", int _CharAfterReceiveItem = -1, bool _Alone = false)
     {
         Tag = _Tag;
         Char = _Char;

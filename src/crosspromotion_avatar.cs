@@ -1,5 +1,4 @@
 using DarkTonic.MasterAudio;
-using d4160.Tween3D;
 using d4160;
 using DG.Tweening;
 using System.Collections;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameCursor : MonoBehaviour
+{
+    void Update()
+    {
+        transform.position = Input.mousePosition;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class formDifficulty : MonoBehaviour
+{
+    public void SetDifficulty(int difficulty)
+    {
+        Main.main.player.SaveData.Difficulty = (Difficulty)difficulty;
+        Dialogs.CloseDialog(GetComponent<Dialog>());
+        Main.main.Save();
+    }
+}
