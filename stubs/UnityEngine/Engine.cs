@@ -117,7 +117,7 @@ namespace UnityEngine
             catch (TargetInvocationException e) { LogException(e.InnerException); }
         }
 
-        internal static void LogException(Exception e)
+        public static void LogException(Exception e)
         {
             string line = e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
             errors.Add(line);

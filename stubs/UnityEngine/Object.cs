@@ -234,7 +234,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public HeaderAttribute(string header) { }
+        public readonly string header;
+        public HeaderAttribute(string header) { this.header = header; }
     }
 
     public class ExecuteInEditMode : Attribute { }

@@ -36,7 +36,7 @@ namespace UnityEngine
 
         /// <summary>Follows the same setting as the game's save folder (XDG_CONFIG_HOME on Linux).</summary>
         public static string persistentDataPath =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", productName);
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity3d", productName);
 
         public static SystemLanguage systemLanguage
         {
