@@ -84,7 +84,7 @@ public partial class Host
         }
         catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException)
         {
-            return "error: " + e.Message + (Environment.GetEnvironmentVariable("HOST_TRACE") != null ? e.StackTrace : "");
+            return "error: " + e.Message;
         }
     }
 
