@@ -134,10 +134,14 @@ public partial class Host
         return "dragged " + from.name + " to " + to.name;
     }
 
+    /// <summary>A cell of the board: a colour 1 to 5 (c chained, i iced), or the first letters of the piece.</summary>
+    private static string Cell(Token t) => t == null ? "." : t.Info.TipoToken != TipoToken.Token ? t.Info.TipoToken.ToString().Substring(0, 2)
+        : t.TokenID + (t.PresoPattern == TabObstacle.Chain ? "c" : t.PresoPattern == TabObstacle.Ice ? "i" : "");
+
     /// <summary>The active objects, indented, with their texts and states.</summary>
     public static string Screen(GameObject top = null)
     {
-        var sb = new StringBuilder();
+        var sb = new StringBuilder(top == null ? "Dialogs: " + string.Join(", ", Dialogs.Modals.Select(d => d.name)) + "\n" : "");
         foreach (var root in top != null ? new[] { top } : Engine.roots.ToArray()) Print(root, 0, sb);
         return sb.ToString().TrimEnd();
     }
@@ -157,6 +161,11 @@ public partial class Host
                 case CanvasGroup g when g.alpha <= 0.01f: sb.Append(" (transparent)"); break;
                 case MapLevel m:
                     sb.Append(' ', depth * 2 + 1).Append(m.LevelSprite.sprite?.name).Append(' ').Append('*', new[] { m.Star1, m.Star2, m.Star3 }.Count(s => s.activeSelf)).AppendLine();
+                    return;
+                case Board b:
+                    sb.AppendLine();
+                    for (int linha = b.Tabs.GetLength(0) - 1; linha >= 0; linha--)
+                        sb.Append(' ', depth * 2 + 2).AppendLine(string.Join(" ", Enumerable.Range(0, b.Tabs.GetLength(1)).Select(c => Cell(b.Tabs[linha, c].Token))));
                     return;
                 case Token t: sb.Append(" [").Append(t.Info.TipoToken == TipoToken.Token ? "token " + t.TokenID : t.Info.TipoToken.ToString()).Append(t.PresoPattern == TabObstacle.None ? "" : " " + t.PresoPattern).Append(']'); break;
             }

@@ -21,6 +21,8 @@ public partial class Host
         SceneManager.scenes["loading"] = LoadingScene;
         SceneManager.scenes["mainmenu"] = MainMenuScene;
         SceneManager.scenes["map"] = MapScene;
+        SceneManager.scenes["level"] = LevelScene;
+        SceneManager.scenes["crosspromotion"] = CrossPromotionScene;
         foreach (var empty in new[] { "paywall", "demo", "credits", "editor" }) SceneManager.scenes[empty] = () => null;
         Resources.prefabs["Prefabs/formOptions"] = () => MakeDialog<formOptions>("formOptions", null, "Cancel", "Ok").gameObject;
         Resources.prefabs["Prefabs/formQuitGame"] = () => MakeDialog<formQuitGame>("formQuitGame", null, "CloseQuitGame", "QuitGame").gameObject;
@@ -28,6 +30,7 @@ public partial class Host
         Resources.prefabs["Prefabs/formDifficulty"] = () => MakeDialog<formDifficulty>("formDifficulty", null, null, null).gameObject;
         Resources.prefabs["Prefabs/formExtras"] = () => MakeDialog<Dialog>("formExtras", null, "Close", null).gameObject;
         Resources.prefabs["Prefabs/Cursor"] = () => Obj("Cursor", null).AddComponent<GameCursor>().gameObject;
+        Resources.prefabs["Avatar"] = () => Script<crosspromotion_avatar>("Avatar", null).gameObject;
     }
 
     // ---- building blocks ----
@@ -69,11 +72,12 @@ public partial class Host
     }
 
     /// <summary>A dialog, hidden, with its script; Escape and Enter press the buttons wired to the named methods.</summary>
-    internal static T MakeDialog<T>(string name, Transform parent, string escape, string ok) where T : Component
+    internal static T MakeDialog<T>(string name, Transform parent, string escape, string ok, Action<T> setup = null) where T : Component
     {
         var go = Obj(name, parent, false);
         var dialog = go.AddComponent<Dialog>();
         T script = typeof(T) == typeof(Dialog) ? (T)(Component)dialog : go.AddComponent<T>();
+        setup?.Invoke(script);
         Auto(script);
         if (escape != null) dialog.EscapeButton = Wire(dialog, "btEscape", script, escape);
         if (ok != null) dialog.OkButton = Wire(dialog, "btOk", script, ok);
@@ -206,6 +210,68 @@ public partial class Host
         school.Group4.AddRange(new[] { school.Broom, school.Cauldron });
         school.Group5.Add(school.Coffin);
         Auto(map);
+        return root;
+    }
+
+    private GameObject LevelScene()
+    {
+        var root = Obj("Level", null);
+        var ui = root.AddComponent<LevelInterface>();
+        var board = Add<Board>("Board", root.transform);
+        ui.labelScore = Add<TextMeshProUGUI>("labelScore", root.transform).gameObject.AddComponent<AnimatedValue>();
+        ui.formHelp = MakeDialog<formHelp>("formHelp", root.transform, "Close", "Close");
+        ui.formHelp.gameObject.AddComponent<Button>();
+        ui.ArrowHelp = Script<ArrowHelp>("ArrowHelp", root.transform, false);
+        ui.ArrowHelp.gameObject.AddComponent<Image>();
+        ui.HelpMask = Obj("HelpMask", root.transform, false).GetComponent<RectTransform>();
+        ui.HelpMask.gameObject.AddComponent<ToJ.Mask>();
+        ui.formPowerUpUnlocked = MakeDialog<PowerUpUnlocked>("formPowerUpUnlocked", root.transform, "Close", "Close");
+        ui.formPowerUpUnlocked.Arrow = Script<ArrowHelp>("Arrow", ui.formPowerUpUnlocked.transform);
+        ui.formPowerUpUnlocked.Arrow.gameObject.AddComponent<Image>();
+        ui.formHelpBonusPowerUpCasual = MakeDialog<HelpBonusPowerUp>("formHelpBonusPowerUpCasual", root.transform, "Close", "Close").GetComponent<Dialog>();
+        ui.formHelpBonusPowerUpExpert = MakeDialog<HelpBonusPowerUp>("formHelpBonusPowerUpExpert", root.transform, "Close", "Close").GetComponent<Dialog>();
+        ui.HintArrow = Add<HintArrow>("HintArrow", root.transform, false);
+        ui.formNoMovesLeft = MakeDialog<formOutOfMoves>("formNoMovesLeft", root.transform, null, "Buy").GetComponent<Dialog>();
+        ui.formNoMovesLeft.EscapeButton = Wire(ui.formNoMovesLeft, "btMap", ui, "BackToMap");
+        ui.formTimeOver = MakeDialog<formOutOfTime>("formTimeOver", root.transform, null, "Buy").GetComponent<Dialog>();
+        ui.formTimeOver.EscapeButton = Wire(ui.formTimeOver, "btMap", ui, "BackToMap");
+
+        var completed = MakeDialog<formLevelCompleted>("formLevelCompleted", root.transform, null, null, form =>
+        {
+            form.btContinue = Wire(form, "btContinue", ui, "BackToMap").gameObject;
+            form.btContinue.AddComponent<CanvasGroup>();
+            form.Star1 = Obj("Star1", Obj("Star1Holder", form.transform).transform).GetComponent<RectTransform>();
+            form.Star2 = Obj("Star2", Obj("Star2Holder", form.transform).transform).GetComponent<RectTransform>();
+            form.Star3 = Obj("Star3", Obj("Star3Holder", form.transform).transform).GetComponent<RectTransform>();
+            form.Objectives = Enumerable.Range(1, 4).Select(i => Script<ObjectiveCompleted>("Objective" + i, form.transform)).ToArray();
+        });
+        ui.formLevelCompleted = completed.GetComponent<Dialog>();
+        ui.formLevelCompleted.OkButton = completed.btContinue.GetComponent<Button>();
+
+        var bar = Script<LevelPowerUpBar>("LevelPowerUpBar", root.transform);
+        foreach (LevelPowerUps kind in Enum.GetValues(typeof(LevelPowerUps)))
+        {
+            var powerUp = Add<LevelPowerUp>(kind.ToString(), bar.transform);
+            powerUp.PowerUp = kind;
+            bar.LevelPowerUpList.Add(powerUp);
+        }
+        Script<LevelObjectives>("LevelObjectives", root.transform);
+        Script<LevelScore>("LevelScore", root.transform);
+        Add<BoardCamera>("BoardCamera", root.transform);
+        ui.CanvasFront = Obj("CanvasFront", root.transform).GetComponent<RectTransform>();
+        Auto(ui);
+        return root;
+    }
+
+    private GameObject CrossPromotionScene()
+    {
+        var root = Obj("CrossPromotion", null);
+        Script<crosspromotion_games>("Games", root.transform);
+        var cross = Script<crosspromotion>("crosspromotion", root.transform);
+        Configure(cross, "UpdateUrl");
+        cross.Email = "games@example.com";
+        cross.FacebookURL = "https://facebook.example/games";
+        cross.TwitterURL = "https://twitter.example/games";
         return root;
     }
 }

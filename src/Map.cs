@@ -122,6 +122,7 @@ public class Map : MonoBehaviour
         if (Main.main.SaveData.UnlockedGame == false && Main.main.player.SaveData.Level >= 15)
         {
             LoadingScreen.LoadLevel("paywall");
+            return;
         }
 
         Main.main.Save();

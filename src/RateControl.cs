@@ -39,14 +39,14 @@ public class RateControl : MonoBehaviour
     public bool UseIgnoreLevelsList = true;
 
     /// <summary>
-    /// Only the first character after "iPhone OS " is parsed, for example "9.3" gives 9. The value
-    /// stays -1 when parsing fails.
+    /// The major version after "iPhone OS " is parsed, for example "10.3" gives 10. The value is 0
+    /// when parsing fails.
     /// </summary>
     private float iOSVersion {
         get {
             float _version = -1;
             string _clearString = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-            float.TryParse(_clearString.Substring(0, 1), out _version);
+            float.TryParse(_clearString.Split('.')[0], out _version);
 
             return _version;
         }
@@ -54,6 +54,12 @@ public class RateControl : MonoBehaviour
 
     void Awake()
     {
+        instance = this;
+        EventCount = PlayerPrefs.GetInt("EventCount", 0);
+        StartCount = PlayerPrefs.GetInt("StartCount", 0);
+        DontAsk = PlayerPrefs.GetInt("DontAsk", 0) == 1;
+        ShowCount = PlayerPrefs.GetInt("ShowCount", 0);
+        LastVersionRated = PlayerPrefs.GetString("LastVersionRated", string.Empty);
     }
 
     /// <summary>
@@ -81,6 +87,8 @@ public class RateControl : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
+        StartCoroutine(CheckRateScreen());
+        LogStart();
     }
     
     // Update is called once per frame

@@ -2,9 +2,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// A piece on the board. Pointing at it makes it the board's TokenMouseOver.
+/// A piece on the board. Pointing at it makes it the board's TokenMouseOver; a drag from it to a
+/// neighbour asks the board for a swap.
 /// </summary>
-public class Token : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+public class Token : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IEndDragHandler
 {
     public TokenInfo Info = new TokenInfo();
     public int TokenID;
@@ -23,5 +24,10 @@ public class Token : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         {
             Board.board.TokenMouseOver = null;
         }
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        Board.board.Swap(this, eventData.pointerEnter == null ? null : eventData.pointerEnter.GetComponent<Token>());
     }
 }

@@ -75,7 +75,7 @@ public class crosspromotion : MonoBehaviour
         //Create Directory
         cross_games Games = new cross_games();
         Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "crosspromotion/"));
-        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "crosspromotion/avatar"));
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners"));
 
         WWW www = new WWW ( UpdateUrl + "games.txt" );
 
@@ -90,27 +90,28 @@ public class crosspromotion : MonoBehaviour
         //Escrevendo todos bytes
         File.WriteAllBytes(fullPath, www.bytes);
 
-        var avatarFolder = Path.Combine(Application.persistentDataPath, "crosspromotion/avatar");
+        var avatarFolder = Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners");
 
-        //Baixando todos os avatares
+        //Baixando todos os avatares e banners, onde crosspromotion_avatar os procura
         foreach (var item in Games.Games)
+        foreach (var image in new[] { item.AvatarImageName, item.BannerImageName })
         {
-            var imageName = Path.Combine(Application.persistentDataPath, "crosspromotion/avatar/" + item.AvatarImageName);
+            var imageName = Path.Combine(avatarFolder, image + ".png");
 
-            // Avatar names come from the downloaded list. A name with ".." or a rooted path can
-            // resolve outside the avatar folder, so such entries are skipped.
+            // Image names come from the downloaded list. A name with ".." or a rooted path can
+            // resolve outside the image folder, so such entries are skipped.
             if (!IsInsideFolder(avatarFolder, imageName))
             {
-                Debug.LogWarning("CrossPromotion - Ignoring avatar outside folder - " + item.AvatarImageName);
+                Debug.LogWarning("CrossPromotion - Ignoring avatar outside folder - " + image);
                 continue;
             }
 
             //Se o arquivo não existe, faz download
             if (!File.Exists(imageName))
             {
-                Debug.Log ( "Downloading - " + UpdateUrl + "/avatar/" + item.AvatarImageName );
+                Debug.Log ( "Downloading - " + UpdateUrl + "iconsbanners/" + image + ".png" );
 
-                WWW imageDownload = new WWW (UpdateUrl + "/avatar/" + item.AvatarImageName);
+                WWW imageDownload = new WWW (UpdateUrl + "iconsbanners/" + image + ".png");
 
                 yield return imageDownload;
 
@@ -122,6 +123,8 @@ public class crosspromotion : MonoBehaviour
             }
         }
 
+        // crosspromotion_games shows the downloaded list from now on.
+        PlayerPrefs.SetInt("CrossUpdated", 1);
         Debug.Log("CrossPromotion - Update Completed");
     }
 

@@ -77,9 +77,82 @@ public sealed class TestGame : IDisposable
     /// <summary>From the menu through the loading screen to the map, the input unblocked.</summary>
     public TestGame ToMap()
     {
-        Do("call MainMenu Play", "wait 6");
+        Do("call MainMenu Play", "wait 8");
         Assert.True(Active("Map"));
         return this;
+    }
+
+    /// <summary>Straight into a level (the map's own path is tested on its own).</summary>
+    public TestGame ToLevel(int level, GameMode mode = GameMode.gmChallenge)
+    {
+        ToMenu().CreatePlayer("Ann", mode);
+        Main.main.player.SaveData.Level = level;
+        Main.main.player.SaveData.UnlockedLevel = level;
+        Do("load level", "wait 4");
+        Assert.True(LevelInterface.instance.Playing);
+        return this;
+    }
+
+    /// <summary>The swap that scores best, by the cells it would match; null when none matches.</summary>
+    public (string from, string to)? BestSwap(Func<Token, int> worth = null)
+    {
+        var tabs = Board.board.Tabs;
+        (string, string)? best = null;
+        int bestScore = 0;
+        foreach (var a in tabs)
+        {
+            foreach (var (dc, dl) in new[] { (1, 0), (0, 1) })
+            {
+                var b = Board.board.BoardTokenInColunaLinha(a.Coluna + dc, a.Linha + dl);
+                if (a.Token == null || b == null || !Movable(a.Token) || !Movable(b)) continue;
+                int score = Matched(Ids(a, b.Anexasdoem)).Sum(cell => 1 + (worth?.Invoke(tabs[cell.Item1, cell.Item2].Token) ?? 0));
+                if (score > bestScore) (best, bestScore) = ((a.Token.name, b.name), score);
+            }
+        }
+        return best;
+    }
+
+    private static bool Movable(Token t) => t.Info.PodeCair && t.PresoPattern == TabObstacle.None;
+
+    /// <summary>The board's colours with cells a and b swapped; other pieces each a number of their own.</summary>
+    private static int[,] Ids(BoardTab a, BoardTab b)
+    {
+        var ids = new int[Board.Linhas, Board.Colunas];
+        foreach (var t in Board.board.Tabs) ids[t.Linha, t.Coluna] = t.Token != null && t.Token.Info.TipoToken == TipoToken.Token ? t.Token.TokenID : -1 - t.Linha * 8 - t.Coluna;
+        (ids[a.Linha, a.Coluna], ids[b.Linha, b.Coluna]) = (ids[b.Linha, b.Coluna], ids[a.Linha, a.Coluna]);
+        return ids;
+    }
+
+    private static HashSet<(int, int)> Matched(int[,] ids)
+    {
+        var cells = new HashSet<(int, int)>();
+        for (int l = 0; l < Board.Linhas; l++)
+            for (int c = 0; c < Board.Colunas; c++)
+            {
+                if (c + 2 < Board.Colunas && ids[l, c] > 0 && ids[l, c] == ids[l, c + 1] && ids[l, c] == ids[l, c + 2]) cells.UnionWith(new[] { (l, c), (l, c + 1), (l, c + 2) });
+                if (l + 2 < Board.Linhas && ids[l, c] > 0 && ids[l, c] == ids[l + 1, c] && ids[l, c] == ids[l + 2, c]) cells.UnionWith(new[] { (l, c), (l + 1, c), (l + 2, c) });
+            }
+        return cells;
+    }
+
+    /// <summary>A swap of two neighbours that lines nothing up.</summary>
+    public (string from, string to) DeadSwap()
+    {
+        foreach (var a in Board.board.Tabs)
+        {
+            var b = Board.board.BoardTokenInColunaLinha(a.Coluna + 1, a.Linha);
+            if (a.Token == null || b == null || !Movable(a.Token) || !Movable(b)) continue;
+            if (Matched(Ids(a, b.Anexasdoem)).Count == 0) return (a.Token.name, b.name);
+        }
+        throw new InvalidOperationException("no dead swap");
+    }
+
+    /// <summary>Closes the tutorials in the way, then makes the best swap.</summary>
+    public string Move(Func<Token, int> worth = null)
+    {
+        while (Dialogs.Modals.Count > 0 && Dialogs.Modals[^1].name == "formHelp") Do("press Return", "wait 0.1");
+        var swap = BestSwap(worth) ?? throw new InvalidOperationException("no move");
+        return Do("drag " + swap.from + " " + swap.to, "wait 0.1");
     }
 
     public void Dispose()
