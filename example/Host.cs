@@ -160,7 +160,7 @@ public partial class Host
                 case Image i when i.sprite != null: sb.Append(" <").Append(i.sprite.name).Append('>'); break;
                 case CanvasGroup g when g.alpha <= 0.01f: sb.Append(" (transparent)"); break;
                 case MapLevel m:
-                    sb.Append(' ', depth * 2 + 1).Append(m.LevelSprite.sprite?.name).Append(' ').Append('*', new[] { m.Star1, m.Star2, m.Star3 }.Count(s => s.activeSelf)).AppendLine();
+                    sb.Append(' ').Append(m.LevelSprite.sprite?.name).Append(' ').Append('*', new[] { m.Star1, m.Star2, m.Star3 }.Count(s => s.activeSelf)).AppendLine();
                     return;
                 case Board b:
                     sb.AppendLine();

@@ -155,10 +155,13 @@ public sealed class TestGame : IDisposable
         return Do("drag " + swap.from + " " + swap.to, "wait 0.1");
     }
 
+    /// <summary>Ends the run; an exception that a script threw during it fails the test.</summary>
     public void Dispose()
     {
+        var errors = Engine.errors.ToList();
         Console.SetOut(console);
         Engine.Reset();
+        Assert.Empty(errors);
     }
 
     private static Dictionary<FieldInfo, object> pristine;
