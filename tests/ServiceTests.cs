@@ -1,0 +1,170 @@
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 18 to 21: rate prompt, in-app purchase, cross-promotion and the small parts.</summary>
+public class ServiceTests
+{
+    [Fact]
+    public void TheRatePromptShowsOnTheThirdStartOutsideIgnoredScenesAndRateNowOpensTheStore()
+    {
+        var game = TestGame.Start("Publisher=iOSFull").ToMenu().Restart("Publisher=iOSFull").ToMenu();
+        Assert.False(game.Active("formRate"));
+        game = game.Restart("Publisher=iOSFull");
+        game.Do("wait 3");
+        Assert.False(game.Active("formRate"));
+        game.ToMenu();
+        Assert.True(game.Active("formRate"));
+        SystemInfo.operatingSystem = "iPhone OS 10.3";
+        game.Do("press Return");
+        Assert.Contains("OpenURL: itms-apps://itunes.apple.com/app/id", game.Log);
+        Assert.Equal((true, "1.1.8"), (RateControl.instance.DontAsk, PlayerPrefs.GetString("LastVersionRated")));
+        for (int start = 1; start <= 3; start++) game = game.Restart("Publisher=iOSFull").ToMenu();
+        Assert.False(game.Active("formRate"));
+        game.Dispose();
+    }
+
+    [Fact]
+    public void RateRulesRemindLaterNoThanksAndMoreGames()
+    {
+        using var game = TestGame.Start("Publisher=GoogleAndroidFull").ToMenu();
+        RateControl.instance.EventCount = RateControl.instance.EventsToShow;
+        RateControl.instance.Save();
+        game.Do("wait 1.1");
+        Assert.True(game.Active("formRate"));
+        Assert.Equal(0, PlayerPrefs.GetInt("EventCount"));
+        game.Do("press Escape");
+        Assert.False(game.Active("formRate") || RateControl.instance.DontAsk);
+        RateControl.instance.NeedShowRateScreen = true;
+        game.Do("wait 1.1", "call formRate NoThanks");
+        Assert.True(RateControl.instance.DontAsk && PlayerPrefs.GetInt("DontAsk") == 1);
+        RateControl.RateNow();
+        Assert.Contains("OpenURL: market://details?id=com.example.game", game.Log);
+        RateControl.ShowMoreGames();
+        Assert.Contains("OpenURL: market://search?q=pub:Placeholder Studio", game.Log);
+    }
+
+    [Fact]
+    public void TheStoreStartsWithTheUnlockProductAndOnlyACompletedPurchaseUnlocks()
+    {
+        using var game = TestGame.Start("FullGame=false").ToMenu().CreatePlayer("Ann");
+        Assert.Contains("Success - InApp Started", game.Log);
+        var product = Main.main.MyIAPManager.controller.products.all.Single();
+        Assert.Equal("somtbos_unlockalllevels", product.id);
+        Assert.False(Main.main.SaveData.UnlockedGame);
+
+        Product failed = null;
+        Main.main.MyIAPManager.OnPurchaseFailedEvent = (p, reason) => failed = p;
+        Main.main.MyIAPManager.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+        Assert.Same(product, failed);
+        Assert.Contains("Purchase Failed - somtbos_unlockalllevels - PaymentDeclined", game.Log);
+        Assert.False(Main.main.SaveData.UnlockedGame);
+
+        Assert.Equal(PurchaseProcessingResult.Complete, Main.main.MyIAPManager.ProcessPurchase(new PurchaseEventArgs(product)));
+        Assert.True(Main.main.SaveData.UnlockedGame && game.ReadSave().UnlockedGame);
+    }
+
+    [Fact]
+    public void CrossPromotionListsThisPublishersGamesAndAfterAnUpdateTheDownloadedOnes()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        using var server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        server.Start();
+        var assets = Path.Combine(Application.streamingAssetsPath, "crosspromotion");
+        new Thread(() =>
+        {
+            while (server.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = server.GetContext(); }
+                catch (HttpListenerException) { return; }
+                string path = context.Request.Url.AbsolutePath.Replace("/crosspromotion/", "");
+                byte[] body = path == "games.txt"
+                    ? System.Text.Encoding.UTF8.GetBytes("{\"Games\":[{\"Name\":\"Game Four\",\"AvatarImageName\":\"game1_icon\",\"BannerImageName\":\"game2_banner\",\"Platforms\":[{\"GamePlatform\":0}]}]}")
+                    : File.ReadAllBytes(Path.Combine(assets, path.TrimStart('/')));
+                context.Response.OutputStream.Write(body);
+                context.Response.Close();
+            }
+        }) { IsBackground = true }.Start();
+
+        using var game = TestGame.Start("UpdateUrl=http://127.0.0.1:" + port + "/crosspromotion/").ToMenu();
+        game.Do("load crosspromotion", "wait 0.5");
+        var list = crosspromotion_games.instance;
+        Assert.Equal(new[] { "Game One", "Game Two" }, list.Avatars.Select(a => a.Game.Name).OrderBy(n => n));
+        var one = list.Avatars.Single(a => a.Game.Name == "Game One");
+        Assert.Equal((4, 16), (one.GameImage.sprite.texture.width, one.BannerSprite.texture.width));
+        Assert.Contains("OffPorcentage \"30% OFF\"", game.Screen("Game One"));
+        Assert.True(one.NewGame.gameObject.activeSelf && list.Banner.sprite != null);
+        Assert.False(list.Avatars.Single(a => a.Game.Name == "Game Two").OffPorcentage.transform.parent.gameObject.activeSelf);
+        while (list.CurrentAvatar != one) game.Do("call Games Right");
+        Assert.True(game.Active("btPlayFree") && !game.Active("btMoreInfo") && !game.Active("btPlayNow"));
+        game.Do("call Games PlayItFree", "call Games Left");
+        Assert.Contains("OpenURL: market://details?id=com.example.one", game.Log);
+        Assert.True(game.Active("btMoreInfo") && !game.Active("btPlayFree"));
+        game.Do("call crosspromotion SendEmail", "call crosspromotion Twitter");
+        Assert.Contains("OpenURL: mailto:games@example.com?subject=Game&body=", game.Log);
+        Assert.Contains("OpenURL: https://twitter.example/games", game.Log);
+
+        Assert.Equal(1, PlayerPrefs.GetInt("CrossUpdated"));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners/game2_banner.png")));
+        game.Do("load crosspromotion", "wait 0.5");
+        var avatar = crosspromotion_games.instance.Avatars.Single();
+        Assert.Equal(("Game Four", 4, 16), (avatar.Game.Name, avatar.GameImage.sprite.texture.width, avatar.BannerSprite.texture.width));
+        Application.productName = "Game Four";
+        game.Do("call Games Right");
+        Assert.True(game.Active("btPlayNow") && !game.Active("btPlayFree"));
+        game.Do("call crosspromotion Close", "wait 5");
+        Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
+    }
+
+    private static GameObject Obj(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        return go;
+    }
+
+    [Fact]
+    public void SmallParts()
+    {
+        using var game = TestGame.Start().ToMenu();
+        var holder = Obj("Holder", null);
+        holder.transform.position = new Vector3(10, 20, 0);
+        var spider = Obj("Spider", holder.transform).AddComponent<Spider>();
+        spider.Teia = spider.gameObject.AddComponent<LineRenderer>();
+        spider.TeiaPonto = Obj("Point", null);
+        spider.TeiaPonto.transform.position = new Vector3(1, 2, 0);
+
+        var bob = Obj("Char04", null).AddComponent<Char04_Animate>();
+        var scroll = Obj("Scroll", null).AddComponent<ScrollRect>();
+        scroll.content = Obj("Content", scroll.transform).GetComponent<RectTransform>();
+        Obj("Item", scroll.content).AddComponent<ScrollRectNoDrag>();
+        var target = Obj("Target", null);
+        target.transform.position = new Vector3(0, -50, 0);
+        game.Do("wait 1", "drag Item Target");
+
+        Assert.Equal((new Vector3(15, 50, 0), new Vector3(1, -8, 0)), (spider.Teia.GetPosition(0), spider.Teia.GetPosition(1)));
+        Assert.Equal(-50, scroll.content.anchoredPosition.y, 1);
+        float y = bob.GetComponent<RectTransform>().anchoredPosition.y;
+        Assert.InRange(y, 5, 20);
+        bob.gameObject.SetActive(false);
+        game.Do("wait 0.5");
+        Assert.Equal(y, bob.GetComponent<RectTransform>().anchoredPosition.y);
+
+        Main.main.StartCoroutine(Main.main.ResetEventSystem(0.2f));
+        game.Do("wait 0.3");
+        Assert.True(EventSystem.current.enabled);
+    }
+}
