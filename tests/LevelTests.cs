@@ -106,6 +106,19 @@ public class LevelTests
     }
 
     [Fact]
+    public void AReplayRewardsOnlyTheChest()
+    {
+        using var game = TestGame.Start().ToLevel(1);
+        Main.main.player.SaveData.LevelInfo(1).Completed = true;
+        Board.board.Status = BoardStatus.bsCompleted;
+        Dialogs.ShowDialog(LevelInterface.instance.formLevelCompleted);
+        game.Do("wait 8");
+        var shown = formLevelCompleted.instance.Objectives.Where(o => o.transform.localScale.x > 0.5f).Select(o => o.Total);
+        Assert.Equal(new[] { 6, 1 }, shown);
+        Assert.Equal(2000, Main.main.player.SaveData.Gold);
+    }
+
+    [Fact]
     public void PowerUpsUnlockWithTheirPopupAndTheBonusHelpShows()
     {
         using (var game = TestGame.Start().ToLevel(4))
