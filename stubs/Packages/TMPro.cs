@@ -16,9 +16,9 @@ namespace TMPro
     public class TMP_InputField : UnityEngine.UI.Selectable
     {
         public string text = "";
-        public bool isFocused { get; private set; }
 
-        public void Select() => isFocused = true;
-        public void ActivateInputField() => isFocused = true;
+        // Focus only matters for a keyboard; the host types into the field directly.
+        public void Select() { }
+        public void ActivateInputField() { }
     }
 }

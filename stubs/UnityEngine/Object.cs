@@ -187,8 +187,6 @@ namespace UnityEngine
             set => localPosition = parent == null ? value : value - parent.position;
         }
 
-        public Vector3 eulerAngles { get => localEulerAngles; set => localEulerAngles = value; }
-
         public Transform parent { get => parentTransform; set => SetParent(value); }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)

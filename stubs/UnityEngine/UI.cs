@@ -61,11 +61,10 @@ namespace UnityEngine.UI
     public class ScrollRect : Behaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public RectTransform content;
-        public bool dragging { get; private set; }
 
-        public void OnBeginDrag(PointerEventData eventData) => dragging = true;
+        public void OnBeginDrag(PointerEventData eventData) { }
         public void OnDrag(PointerEventData eventData) => content.anchoredPosition += eventData.delta;
-        public void OnEndDrag(PointerEventData eventData) => dragging = false;
+        public void OnEndDrag(PointerEventData eventData) { }
         public void OnScroll(PointerEventData data) => content.anchoredPosition += data.scrollDelta;
     }
 }
@@ -85,8 +84,6 @@ namespace UnityEngine.EventSystems
 
     public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
