@@ -37,12 +37,6 @@ public static class GameUtils
 
     public static void Shuffle<T>(List<T> list)
     {
-        for (int i = list.Count - 1; i > 0; i--)
-        {
-            int j = Random.Range(0, i + 1);
-            T swap = list[i];
-            list[i] = list[j];
-            list[j] = swap;
-        }
+        Shuffle(list, new System.Random(Random.Range(0, int.MaxValue)));
     }
 }
