@@ -46,6 +46,40 @@ public class LevelTests
         Assert.Equal(1, RateControl.instance.EventCount);
     }
 
+    /// <summary>Colours a line X Y X at row linha with X below Y, then swaps X up into the line.</summary>
+    private static void LineUp(TestGame game, int coluna, int linha)
+    {
+        foreach (var (c, l, id) in new[] { (coluna - 1, linha, 1), (coluna, linha, 2), (coluna + 1, linha, 1), (coluna, linha - 1, 1) })
+            Board.board.BoardTokenInColunaLinha(c, l).TokenID = id;
+        game.Do($"drag T{coluna}-{linha - 1} T{coluna}-{linha}");
+    }
+
+    [Fact]
+    public void ObstaclesBreakBesideMatchesAndChainedTokensAreFreedNotSwapped()
+    {
+        using (var game = TestGame.Start().ToLevel(22))
+        {
+            LineUp(game, 1, 4);
+            Assert.Equal((1, 1), (Board.board.Objectives.Rock.Done, Board.board.Statistics.Movements));
+            Assert.NotEqual(TipoToken.Rock, Board.board.BoardTokenInColunaLinha(1, 5)?.Info.TipoToken);
+            Assert.Equal(TipoToken.Rock, Board.board.BoardTokenInColunaLinha(6, 5).Info.TipoToken);
+        }
+        using (var game = TestGame.Start().ToLevel(6))
+        {
+            var chained = Board.board.BoardTokenInColunaLinha(2, 2);
+            game.Do("drag T2-2 T2-3");
+            Assert.Equal((0, "T2-2"), (Board.board.Statistics.Movements, chained.name));
+            LineUp(game, 1, 2);
+            Assert.Equal((TabObstacle.None, 1), (chained.PresoPattern, Board.board.Objectives.Chain.Done));
+            Assert.Equal(TabObstacle.Chain, Board.board.BoardTokenInColunaLinha(5, 2).PresoPattern);
+        }
+        using (var game = TestGame.Start().ToLevel(4))
+        {
+            LineUp(game, 3, 3);
+            Assert.True(Board.board.Statistics.QuebrouBigRock);
+        }
+    }
+
     [Fact]
     public void OutOfMovesBuysTenMovesOrShowsTheShortfall()
     {

@@ -122,7 +122,7 @@ public class MenuTests
         }
 
         var start = new ProcessStartInfo("dotnet", typeof(Host).Assembly.Location) { RedirectStandardInput = true, RedirectStandardOutput = true };
-        start.Environment["XDG_CONFIG_HOME"] = Path.Combine(Path.GetTempPath(), "game-tests", "quit");
+        start.Environment["XDG_CONFIG_HOME"] = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(start.Environment["XDG_CONFIG_HOME"]);
         using var process = Process.Start(start);
         process.StandardInput.WriteLine("wait 12\ntype edName Ann\ncall formCreatePlayer NewPlayerOk\ncall MainMenu Quit\npress Return\nwait 5");

@@ -31,7 +31,6 @@ namespace UnityEngine
             GameObject made;
             try { made = builder(); }
             finally { building--; }
-            if (made != null) made.builder = null;
             if (building == 0) WakePending();
             return made;
         }
