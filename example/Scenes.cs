@@ -85,12 +85,12 @@ public partial class Host
     }
 
     /// <summary>A button whose click calls the method, as the inspector's persistent listener does.</summary>
-    internal static Button Wire(Component owner, string name, Component target, string method, object arg = null)
+    internal static Button Wire(Component owner, string name, Component target, string method)
     {
         var button = Add<Button>(name, owner.transform);
         var m = target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
         if (m == null) (target, m) = (target.GetComponent<Dialog>(), typeof(Dialog).GetMethod(method));
-        button.onClick.AddPersistentListener(() => m.Invoke(target, arg == null ? null : new[] { arg }));
+        button.onClick.AddPersistentListener(() => m.Invoke(target, null));
         return button;
     }
 
