@@ -35,6 +35,7 @@ public class formBuy : MonoBehaviour
             Item.SchoolItemSave.Bought = 0;
             Item.SchoolItem.ShowHide(Item.SchoolItemSave.Bought);
             Item.FadeOutButton();
+            SchoolScreen.instance.HideMapButton = false;
             if (StoreButtons.instance.StoreButtonsList.TrueForAll(b => b.SchoolItemSave.Bought >= 0))
             {
                 save.BoughtEverything = true;

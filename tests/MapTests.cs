@@ -42,6 +42,7 @@ public class MapTests
         Assert.Contains("\"Level <color=white>2</color>\"", game.Screen("labelLevelInfoPanel"));
         Assert.Contains("\"01m 15s\"", game.Screen("labelTimeInfoPanel"));
         Assert.True(game.Active("LevelInfoObject") && !game.Active("LockedObject"));
+        Assert.DoesNotContain("error", game.Do("point MapLevel3", "leave MapLevel3"));
         game.Do("leave MapLevel2", "call MapLevel2 Click");
         Assert.False(game.Active("LevelInfo"));
         Assert.Equal(2, Main.main.player.SaveData.Level);
@@ -106,8 +107,9 @@ public class MapTests
     [Fact]
     public void SchoolShopPagesHintsShakesAndBuys()
     {
-        using var game = MapWith(save => (save.UnlockedLevel, save.Gold) = (3, 400));
-        game.Do("call Map School", "wait 0.5");
+        using var game = MapWith(save => (save.UnlockedLevel, save.Gold) = (2, 400));
+        game.Do("call MapDialog SkipDialog", "wait 1", "call Map School", "wait 0.5");
+        Assert.False(SchoolScreen.instance.btMap.interactable);
         Assert.Contains("wolf", MasterAudio.played);
         Assert.Contains("labelGold \"400\"", game.Screen("SchoolScreen"));
         Main.main.player.SaveData.Gold += 1000;
@@ -143,6 +145,7 @@ public class MapTests
         Assert.Equal(66 / 255f, Host.Find("pumpkin_Buy/Slot").GetComponent<Image>().color.a, 3);
         Assert.Equal(0, game.ReadSave().playerList[0].SaveData.GetSchoolItem("pumpkin", true).Bought);
         Assert.False(Main.main.player.SaveData.BoughtEverything);
+        Assert.True(SchoolScreen.instance.btMap.interactable);
         game.Do("wait 2");
         Assert.Contains("\"A pumpkin! The school looks better already.\"", game.Screen("MapDialog"));
         game.Do("press Escape", "call SchoolScreen Map", "wait 0.1");

@@ -32,7 +32,7 @@ namespace DG.Tweening
         internal Func<Tween, Action<float>> setup;
         private Action<float> apply;
 
-        public void Kill(bool complete = false)
+        internal void Stop(bool complete)
         {
             if (killed) return;
             if (complete)
@@ -112,6 +112,12 @@ namespace DG.Tweening
     }
 
     public class Tweener : Tween { }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween, at its end if complete; a null tween is left alone.</summary>
+        public static void Kill(this Tween t, bool complete = false) => t?.Stop(complete);
+    }
 
     public static class DOTween
     {
