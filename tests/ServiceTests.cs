@@ -92,7 +92,7 @@ public class ServiceTests
                 catch (HttpListenerException) { return; }
                 string path = context.Request.Url.AbsolutePath.Replace("/crosspromotion/", "");
                 byte[] body = path == "games.txt"
-                    ? System.Text.Encoding.UTF8.GetBytes("{\"Games\":[{\"Name\":\"Game Four\",\"AvatarImageName\":\"game1_icon\",\"BannerImageName\":\"game2_banner\",\"Platforms\":[{\"GamePlatform\":0}]}]}")
+                    ? System.Text.Encoding.UTF8.GetBytes("{\"Games\":[{\"Name\":\"GameFour\",\"AvatarImageName\":\"game1_icon\",\"BannerImageName\":\"game2_banner\",\"Platforms\":[{\"GamePlatform\":0}]}]}")
                     : File.ReadAllBytes(Path.Combine(assets, path.TrimStart('/')));
                 context.Response.OutputStream.Write(body);
                 context.Response.Close();
@@ -100,15 +100,19 @@ public class ServiceTests
         }) { IsBackground = true }.Start();
 
         using var game = TestGame.Start("UpdateUrl=http://127.0.0.1:" + port + "/crosspromotion/").ToMenu();
+        var shipped = new cross_games();
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "crosspromotion", "games.txt")), shipped);
+        Assert.All(System.Enum.GetValues<Publisher>(), p => Assert.Contains(shipped.Games, g => g.HavePlatform(p)));
         game.Do("load crosspromotion", "wait 0.5");
         var list = crosspromotion_games.instance;
-        Assert.Equal(new[] { "Game One", "Game Two" }, list.Avatars.Select(a => a.Game.Name).OrderBy(n => n));
-        var one = list.Avatars.Single(a => a.Game.Name == "Game One");
+        Assert.Equal(new[] { "GameOne", "GameTwo" }, list.Avatars.Select(a => a.Game.Name).OrderBy(n => n));
+        var one = list.Avatars.Single(a => a.Game.Name == "GameOne");
         Assert.Equal((4, 16), (one.GameImage.sprite.texture.width, one.BannerSprite.texture.width));
-        Assert.Contains("OffPorcentage \"30% OFF\"", game.Screen("Game One"));
+        Assert.Contains("OffPorcentage \"30% OFF\"", game.Screen("GameOne"));
         Assert.True(one.NewGame.gameObject.activeSelf && list.Banner.sprite != null);
-        Assert.False(list.Avatars.Single(a => a.Game.Name == "Game Two").OffPorcentage.transform.parent.gameObject.activeSelf);
-        while (list.CurrentAvatar != one) game.Do("call Games Right");
+        Assert.False(list.Avatars.Single(a => a.Game.Name == "GameTwo").OffPorcentage.transform.parent.gameObject.activeSelf);
+        game.Do("call GameOne OpenGameLink");
+        Assert.Same(one, list.CurrentAvatar);
         Assert.True(game.Active("btPlayFree") && !game.Active("btMoreInfo") && !game.Active("btPlayNow"));
         game.Do("call Games PlayItFree", "call Games Left");
         Assert.Contains("OpenURL: market://details?id=com.example.one", game.Log);
@@ -121,8 +125,8 @@ public class ServiceTests
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners/game2_banner.png")));
         game.Do("load crosspromotion", "wait 0.5");
         var avatar = crosspromotion_games.instance.Avatars.Single();
-        Assert.Equal(("Game Four", 4, 16), (avatar.Game.Name, avatar.GameImage.sprite.texture.width, avatar.BannerSprite.texture.width));
-        Application.productName = "Game Four";
+        Assert.Equal(("GameFour", 4, 16), (avatar.Game.Name, avatar.GameImage.sprite.texture.width, avatar.BannerSprite.texture.width));
+        Application.productName = "GameFour";
         game.Do("call Games Right");
         Assert.True(game.Active("btPlayNow") && !game.Active("btPlayFree"));
         game.Do("call crosspromotion Close", "wait 5");
