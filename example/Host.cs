@@ -68,7 +68,8 @@ public partial class Host
                     Pointer<IPointerExitHandler>(Find(words[1]), h => h.OnPointerExit(new PointerEventData()));
                     return "left " + words[1];
                 case "drag":
-                    return Drag(Find(words[1]), Find(words[2]));
+                    Drag(Find(words[1]), Find(words[2]));
+                    return "dragged " + words[1] + " to " + words[2];
                 case "focus":
                     Engine.SendToAll("OnApplicationFocus", words[1] == "on");
                     return "focus " + words[1];
@@ -88,7 +89,7 @@ public partial class Host
         }
     }
 
-    /// <summary>The first active object of that name, or a path such as Map/Content/MapLevel3.</summary>
+    /// <summary>The first active object of that name, or the end of its path, such as Content/MapLevel3.</summary>
     public static GameObject Find(string name)
     {
         var parts = name.Split('/');
@@ -124,19 +125,19 @@ public partial class Host
         foreach (var h in target.GetComponents().OfType<T>()) send(h);
     }
 
-    private static string Drag(GameObject from, GameObject to)
+    private static void Drag(GameObject from, GameObject to)
     {
         var data = new PointerEventData { pointerEnter = to, position = to.transform.position, delta = to.transform.position - from.transform.position };
         Pointer<IBeginDragHandler>(from, h => h.OnBeginDrag(data));
         Pointer<IDragHandler>(from, h => h.OnDrag(data));
         Pointer<IEndDragHandler>(from, h => h.OnEndDrag(data));
         Engine.Frame(FrameTime);
-        return "dragged " + from.name + " to " + to.name;
     }
 
-    /// <summary>A cell of the board: a colour 1 to 5 (c chained, i iced), or the first letters of the piece.</summary>
-    private static string Cell(Token t) => t == null ? "." : t.Info.TipoToken != TipoToken.Token ? t.Info.TipoToken.ToString().Substring(0, 2)
-        : t.TokenID + (t.PresoPattern == TabObstacle.Chain ? "c" : t.PresoPattern == TabObstacle.Ice ? "i" : "");
+    /// <summary>A cell of the board: a colour 1 to 5 (c chained, i iced), or the first letters of the piece; * if the selected power-up would hit it.</summary>
+    private static string Cell(Token t) => t == null ? "." : (t.Info.TipoToken != TipoToken.Token ? t.Info.TipoToken.ToString().Substring(0, 2)
+        : t.TokenID + (t.PresoPattern == TabObstacle.Chain ? "c" : t.PresoPattern == TabObstacle.Ice ? "i" : ""))
+        + (LevelPowerUpBar.instance != null && LevelPowerUpBar.instance.TokensAfetados.Contains(t) ? "*" : "");
 
     /// <summary>The active objects, indented, with their texts and states.</summary>
     public static string Screen(GameObject top = null)

@@ -114,7 +114,9 @@ public partial class Host
         var rate = root.AddComponent<RateControl>();
         main.MainConfig = config;
         main.SaveData = new SaveData();
-        Configure(config, "Publisher", "GameLanguage", "FullGame", "CheatMode", "ExternalTranslation", "LevelEditor", "Demo", "ShowBuildVersion", "UseAchievements");
+        // The free build: only a completed purchase unlocks the game.
+        config.FullGame = false;
+        Configure(config, "Publisher", "GameLanguage", "CheatMode", "ExternalTranslation", "LevelEditor", "Demo", "ShowBuildVersion", "UseAchievements");
         config.Canvas = Add<Canvas>("Canvas", root.transform);
         config.CanvasFront = Add<Canvas>("CanvasFront", root.transform);
         config.CanvasLoading = Add<Canvas>("CanvasLoading", root.transform);
@@ -141,7 +143,9 @@ public partial class Host
     {
         var root = Obj("MainMenu", null);
         var menu = root.AddComponent<MainMenu>();
-        menu.formCreatePlayer = MakeDialog<interfaceCreatePlayer>("formCreatePlayer", root.transform, "CloseNewPlayer", "NewPlayerOk").GetComponent<Dialog>();
+        var create = MakeDialog<interfaceCreatePlayer>("formCreatePlayer", root.transform, null, "NewPlayerOk", form => form.btCancel = Wire(form, "btCancel", form, "CloseNewPlayer"));
+        menu.formCreatePlayer = create.GetComponent<Dialog>();
+        menu.formCreatePlayer.EscapeButton = create.btCancel;
         menu.formError = MakeDialog<formError>("formError", root.transform, "Close", "Close");
         menu.formPlayers = MakeDialog<formPlayers>("formPlayers", root.transform, "Close", null).GetComponent<RectTransform>();
         menu.btExtras = Obj("btExtras", root.transform).AddComponent<CanvasGroup>().GetComponent<RectTransform>();
@@ -160,7 +164,9 @@ public partial class Host
         map.CameraTransition = transition;
         map.MapCamera = Add<Camera>("MapCamera", root.transform);
         map.SchoolCamera = Add<Camera>("SchoolCamera", root.transform, false);
-        map.Content = Obj("Content", map.MapCamera.transform).GetComponent<RectTransform>();
+        map.ScrollView = Obj("ScrollView", map.MapCamera.transform).GetComponent<RectTransform>();
+        map.Content = Obj("Content", map.ScrollView).GetComponent<RectTransform>();
+        map.ScrollView.gameObject.AddComponent<ScrollRect>().content = map.Content;
         for (int level = 1; level <= 100; level++)
         {
             var button = Script<MapLevel>("MapLevel" + level, map.Content);
@@ -170,7 +176,12 @@ public partial class Host
             button.SpriteFinished = Resources.Load<Sprite>("Map/level_finished");
             button.LevelSprite.sprite = button.SpriteDisabled;
             button.GetComponent<RectTransform>().anchoredPosition = new Vector2(level % 2 == 0 ? 150 : -150, 40 * level);
+            button.gameObject.AddComponent<ScrollRectNoDrag>();
         }
+        var spider = Add<Spider>("Spider", map.Content);
+        spider.Teia = spider.gameObject.AddComponent<LineRenderer>();
+        spider.TeiaPonto = Obj("TeiaPonto", map.Content);
+        Add<Image>("Char04", map.Content).gameObject.AddComponent<Char04_Animate>();
         map.ArrowPlay = Script<ArrowHelp>("ArrowPlay", map.MapCamera.transform, false);
         map.ArrowPlay.gameObject.AddComponent<Image>();
         map.MapDialog = MakeDialog<MapDialog>("MapDialog", root.transform, "SkipDialog", "NextDialog");

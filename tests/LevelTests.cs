@@ -51,7 +51,7 @@ public class LevelTests
     {
         foreach (var (c, l, id) in new[] { (coluna - 1, linha, 1), (coluna, linha, 2), (coluna + 1, linha, 1), (coluna, linha - 1, 1) })
             Board.board.BoardTokenInColunaLinha(c, l).TokenID = id;
-        game.Do($"drag T{coluna}-{linha - 1} T{coluna}-{linha}");
+        Assert.Equal($"dragged T{coluna}-{linha - 1} to T{coluna}-{linha}", game.Do($"drag T{coluna}-{linha - 1} T{coluna}-{linha}"));
     }
 
     [Fact]
@@ -194,6 +194,7 @@ public class LevelTests
         foreach (var p in LevelPowerUpBar.instance.LevelPowerUpList) p.PowerUpSave.Level = 3;
         game.Do("call Wand Click", "point T3-3", "wait 0.05");
         Assert.Equal(new[] { "T3-2", "T3-3", "T2-3", "T4-3", "T3-4" }, LevelPowerUpBar.instance.TokensAfetados.Select(t => t.name));
+        Assert.Equal(5, game.Screen("Board").Count(c => c == '*'));
         game.Do("call Hammer Click", "point T1-5", "wait 0.05");
         Assert.Equal("T1-5", LevelPowerUpBar.instance.TokensAfetados.Single().name);
         game.Do("call Lightning Click", "point T4-4", "wait 0.05");

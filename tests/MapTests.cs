@@ -52,11 +52,13 @@ public class MapTests
     }
 
     [Theory]
-    [InlineData(15, "paywall")]
-    [InlineData(14, "level")]
-    public void PlayingFromLevel15NeedsTheUnlockedGame(int level, string scene)
+    [InlineData(15, false, "paywall")]
+    [InlineData(15, true, "level")]
+    [InlineData(14, false, "level")]
+    public void PlayingFromLevel15NeedsTheUnlockedGame(int level, bool bought, string scene)
     {
-        using var game = MapWith(save => (save.UnlockedLevel, save.Level) = (level, level), "FullGame=false");
+        using var game = MapWith(save => (save.UnlockedLevel, save.Level) = (level, level));
+        if (bought) game.Purchase();
         game.Do("call MapLevel" + level + " Click", "wait 5");
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
     }

@@ -35,18 +35,23 @@ public class MenuTests
         using var game = TestGame.Start().ToMenu();
         Assert.Contains("btCancel (disabled)", game.Screen("formCreatePlayer"));
         Assert.Contains("\"Welcome, Player!\"", game.Screen("edWelcomePanel"));
+        game.Do("press Escape");
+        Assert.True(game.Active("formCreatePlayer"));
+        game.CreatePlayer("Ann").Do("call MainMenu ChangePlayer", "call formPlayers NewPlayer", "press Escape");
+        Assert.False(game.Active("formCreatePlayer"));
     }
 
     [Fact]
     public void MenuButtonsFollowTheConfig()
     {
-        using (var game = TestGame.Start("UseAchievements=true", "FullGame=false").ToMenu())
+        using (var game = TestGame.Start("UseAchievements=true").ToMenu())
         {
             Assert.True(game.Active("btAchievements") && game.Active("btUnlockNow") && game.Active("btLevelEditor") == false);
             Assert.False(game.Active("btQuit") || game.Active("btMoreGames"));
         }
-        using (var game = TestGame.Start("LevelEditor=true").ToMenu())
+        using (var game = TestGame.Start("LevelEditor=true").ToMenu().Purchase())
         {
+            game.Do("load mainmenu", "wait 0.1");
             Assert.True(game.Active("btQuit") && game.Active("btLevelEditor"));
             Assert.False(game.Active("btAchievements") || game.Active("btUnlockNow"));
         }

@@ -55,7 +55,7 @@ public class ServiceTests
     [Fact]
     public void TheStoreStartsWithTheUnlockProductAndOnlyACompletedPurchaseUnlocks()
     {
-        using var game = TestGame.Start("FullGame=false").ToMenu().CreatePlayer("Ann");
+        using var game = TestGame.Start().ToMenu().CreatePlayer("Ann");
         Assert.Contains("Success - InApp Started", game.Log);
         var product = Main.main.MyIAPManager.controller.products.all.Single();
         Assert.Equal("somtbos_unlockalllevels", product.id);
@@ -133,39 +133,26 @@ public class ServiceTests
         Assert.Equal("mainmenu", SceneManager.GetActiveScene().name);
     }
 
-    private static GameObject Obj(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return go;
-    }
-
     [Fact]
     public void SmallParts()
     {
-        using var game = TestGame.Start().ToMenu();
-        var holder = Obj("Holder", null);
-        holder.transform.position = new Vector3(10, 20, 0);
-        var spider = Obj("Spider", holder.transform).AddComponent<Spider>();
-        spider.Teia = spider.gameObject.AddComponent<LineRenderer>();
-        spider.TeiaPonto = Obj("Point", null);
-        spider.TeiaPonto.transform.position = new Vector3(1, 2, 0);
+        using var game = TestGame.Start().ToMenu().CreatePlayer("Ann");
+        Main.main.player.SaveData.PlayerDialog.Dialogs.Add("dialog1");
+        game.ToMap().Do("wait 4");
+        var content = Map.instance.Content;
+        var spider = Host.Find("Content/Spider").GetComponent<Spider>();
+        var bob = Host.Find("Content/Char04").GetComponent<RectTransform>();
+        float y = content.anchoredPosition.y, bobY = bob.anchoredPosition.y;
+        game.Do("drag MapLevel5 MapLevel6", "wait 0.5");
 
-        var bob = Obj("Char04", null).AddComponent<Char04_Animate>();
-        var scroll = Obj("Scroll", null).AddComponent<ScrollRect>();
-        scroll.content = Obj("Content", scroll.transform).GetComponent<RectTransform>();
-        Obj("Item", scroll.content).AddComponent<ScrollRectNoDrag>();
-        var target = Obj("Target", null);
-        target.transform.position = new Vector3(0, -50, 0);
-        game.Do("wait 1", "drag Item Target");
-
-        Assert.Equal((new Vector3(15, 50, 0), new Vector3(1, -8, 0)), (spider.Teia.GetPosition(0), spider.Teia.GetPosition(1)));
-        Assert.Equal(-50, scroll.content.anchoredPosition.y, 1);
-        float y = bob.GetComponent<RectTransform>().anchoredPosition.y;
-        Assert.InRange(y, 5, 20);
+        Assert.Equal(y + 40, content.anchoredPosition.y, 1);
+        Assert.Equal((content.position + new Vector3(5, 30, 0), spider.TeiaPonto.transform.position + new Vector3(0, -10, 0)), (spider.Teia.GetPosition(0), spider.Teia.GetPosition(1)));
+        Assert.NotEqual(bobY, bob.anchoredPosition.y);
+        Assert.InRange(bob.anchoredPosition.y, 0, 20);
         bob.gameObject.SetActive(false);
+        bobY = bob.anchoredPosition.y;
         game.Do("wait 0.5");
-        Assert.Equal(y, bob.GetComponent<RectTransform>().anchoredPosition.y);
+        Assert.Equal(bobY, bob.anchoredPosition.y);
 
         Main.main.StartCoroutine(Main.main.ResetEventSystem(0.2f));
         game.Do("wait 0.3");

@@ -13,7 +13,7 @@ public class StartTests
     [Fact]
     public void StartMakesTheSaveFolderLogsTheBuildAndSetsFirstRunDefaults()
     {
-        using var game = TestGame.Start("FullGame=false");
+        using var game = TestGame.Start();
         game.Do("wait 0.1");
         Assert.True(Directory.Exists(Main.main.MainConfig.SaveFolder));
         Assert.Contains("Build 1.1.8 Jul-25-2017 - Publisher: GoogleAndroidFree", game.Log);

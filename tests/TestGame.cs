@@ -8,6 +8,7 @@ using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
@@ -71,6 +72,14 @@ public sealed class TestGame : IDisposable
         if (!Active("formCreatePlayer")) Do("call MainMenu ChangePlayer", "call formPlayers NewPlayer");
         Assert.Equal("typed into edName", Do("type edName " + name));
         Do("call formCreatePlayer NewPlayerOk", "wait 0.5", "call formGameMode SetGameMode " + (int)mode, "wait 0.5", "call formDifficulty SetDifficulty 0", "wait 0.5");
+        return this;
+    }
+
+    /// <summary>Completes the unlock purchase, as the store does once a player has paid.</summary>
+    public TestGame Purchase()
+    {
+        var store = Main.main.MyIAPManager;
+        store.ProcessPurchase(new PurchaseEventArgs(store.controller.products.all.Single()));
         return this;
     }
 
