@@ -3,8 +3,11 @@ using UnityEngine;
 
 public class Char04_Animate : MonoBehaviour
 {
+    Vector2 StartPosition;
+
     void Awake()
     {
+        StartPosition = GetComponent<RectTransform>().anchoredPosition;
     }
 
     void Update()
@@ -20,7 +23,9 @@ public class Char04_Animate : MonoBehaviour
 
     void OnDisable()
     {
-        // Kills the looping tween so re-enabling does not stack another one.
+        // Kills the looping tween so re-enabling does not stack another one, and puts the element
+        // back where the relative bob starts.
         GetComponent<RectTransform>().DOKill();
+        GetComponent<RectTransform>().anchoredPosition = StartPosition;
     }
 }

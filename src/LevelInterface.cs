@@ -93,11 +93,11 @@ public class LevelInterface : MonoBehaviour
             LastHelpTickCount += Time.fixedDeltaTime;
         }
 
-        // Keeps the spotlight on a token that can move, such as the chest; set to null when that
-        // tutorial closes.
+        // Keeps the spotlight 150 units below a token that can move, the chest; set to null when
+        // that tutorial closes.
         if(HelpMaskToFollow)
         {            
-            HelpMask.transform.position = HelpMaskToFollow.transform.position;
+            HelpMask.transform.position = GameUtils.Translate(HelpMaskToFollow.transform.position, 0, -150, 0);
         }
 
         if (Board.board.isPlaying() && CanShowHelp)

@@ -109,15 +109,6 @@ public class Main : MonoBehaviour {
                 MasterAudio.PlaylistMasterVolume = SaveData.MusicVolume;
             }
         }
-
-		// In cheat mode, F1 unlocks every school item of the active player.
-		if(Main.main.MainConfig.CheatMode ){
-			if (Input.GetKeyDown (KeyCode.F1)) {
-				foreach(SchoolItemSave item in Main.main.player.SaveData.SchoolItems){
-					item.Locked = false;
-				}
-			}
-		}
 	}
 
     /// <summary>
@@ -176,6 +167,16 @@ public class Main : MonoBehaviour {
                 ReturnEscapeEvent.OkPressed = true;
             }
         }
+
+		// In cheat mode, F1 unlocks every school item of the active player. Read here, as a key
+		// press lasts one frame and a frame may run no fixed step.
+		if(Main.main.MainConfig.CheatMode && player != null){
+			if (Input.GetKeyDown (KeyCode.F1)) {
+				foreach(SchoolItemSave item in Main.main.player.SaveData.SchoolItems){
+					item.Locked = false;
+				}
+			}
+		}
     }
 
     public void SetSFXVolume(float value) {

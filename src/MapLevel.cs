@@ -105,6 +105,7 @@ public class MapLevel : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         if (ActiveMapLevelButton != null)
         {
             DOTween.Kill(ActiveMapLevelButton.transform);
+            ActiveMapLevelButton.transform.localScale = Vector3.one;
         }
         ActiveMapLevelButton = this;
         transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f), 0.1f).SetLoops(2, LoopType.Yoyo).OnComplete(() =>

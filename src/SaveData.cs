@@ -41,7 +41,7 @@ public class SaveData {
     }
 
     public bool ChangedGameMode() {
-        return _Difficulty != Main.main.player.SaveData.Difficulty;
+        return _GameMode != Main.main.player.SaveData.GameMode || _Difficulty != Main.main.player.SaveData.Difficulty;
     }
 
     public void Restore() {

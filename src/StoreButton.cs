@@ -66,7 +66,7 @@ public class StoreButton : MonoBehaviour
     {
         // Completes any running tween first, so repeated taps don't stack shakes.
         PadLock.transform.DOKill(true);
-        PadLock.transform.DOShakeRotation(.5f + Strength == 5 ? 0 : .4f, new Vector3(0, 0, Strength), 10, 90, true);
+        PadLock.transform.DOShakeRotation(.5f + (Strength == 5 ? 0 : .4f), new Vector3(0, 0, Strength), 10, 90, true);
     }
     public void FadeOutButton()
     {
@@ -78,7 +78,7 @@ public class StoreButton : MonoBehaviour
     }
     IEnumerator AnimateUnlock()
     {
-        yield return new WaitForSeconds(System.Convert.ToInt32(Random.Range(0, 1)));
+        yield return new WaitForSeconds(System.Convert.ToInt32(Random.Range(0, 2)));
 
         MasterAudio.PlaySound("padlock_shake");
         PadLock.transform.DOShakeRotation(.5f, new Vector3(0, 0, 7), 10, 90, true);

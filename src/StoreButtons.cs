@@ -82,10 +82,6 @@ public class StoreButtons : MonoBehaviour
                 ActiveButtonIndex = i;
                 FirstAvailable = false;
             }
-
-            // Runs once per button inside the loop, so the row is relaid out Count times with the
-            // index current at that point.
-            ReorderButtons(0);
         }
 
         // Clamp so four buttons fit: with 10 buttons the highest start is 6. With fewer than four
@@ -94,6 +90,8 @@ public class StoreButtons : MonoBehaviour
         {
             ActiveButtonIndex--;
         }
+
+        ReorderButtons(0);
     }
 
     public void ReorderButtons(float time = 0.2f, bool _Shake = false)

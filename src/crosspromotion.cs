@@ -80,6 +80,12 @@ public class crosspromotion : MonoBehaviour
         WWW www = new WWW ( UpdateUrl + "games.txt" );
 
         yield return www;
+        // A failed download keeps the list saved before.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
         string _loadData = www.text;
         // The list is parsed before being saved, and the raw bytes are written as they came, so
         // later launches read the same JSON from persistentDataPath.
@@ -89,6 +95,7 @@ public class crosspromotion : MonoBehaviour
 
         //Escrevendo todos bytes
         File.WriteAllBytes(fullPath, www.bytes);
+        www.Dispose();
 
         var avatarFolder = Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners");
 
@@ -115,8 +122,9 @@ public class crosspromotion : MonoBehaviour
 
                 yield return imageDownload;
 
-                //Escrevendo avatar
-                File.WriteAllBytes(imageName, imageDownload.bytes);
+                //Escrevendo avatar; a failed download saves nothing, so the next update tries again
+                if (string.IsNullOrEmpty(imageDownload.error))
+                    File.WriteAllBytes(imageName, imageDownload.bytes);
 
                 //Dispose - avoid memory leek
                 imageDownload.Dispose();

@@ -270,6 +270,11 @@ public class crosspromotion_games : MonoBehaviour
             CurrentAvatar = Avatars[CurrentAvatarPos];
             Banner.sprite = CurrentAvatar.BannerSprite;
         }
+        else
+        {
+            // With no game for this publisher there is no avatar to show buttons for.
+            return;
+        }
 
         // The current game shows only Play Now. Other games show Play Free when free and More Info
         // otherwise.

@@ -81,7 +81,7 @@ public class MapTests
         using (var game = MapWith(save => save.UnlockedLevel = 9))
         {
             Assert.Contains("\"New items are for sale at the school.\"", game.Screen("MapDialog"));
-            game.Do("call MapDialog SkipDialog", "wait 5");
+            game.Do("call MapDialog SkipDialog", "wait 6");
             Assert.False(Main.main.player.SaveData.GetSchoolItem("skull", false).Locked);
             Assert.True(Main.main.player.SaveData.GetSchoolItem("hat", false).Locked);
         }
@@ -168,7 +168,9 @@ public class MapTests
             }
             save.GetSchoolItem("coffin", true).Locked = false;
         });
-        game.Do("call Map School", "wait 0.5", "call coffin_Buy Buy", "call formBuy Buy");
+        game.Do("call Map School", "wait 0.5", "call SchoolScreen Map", "wait 0.5", "call Map School", "wait 0.5");
+        Assert.Equal((3, -162.5f), (StoreButtons.instance.ActiveButtonIndex, Host.Find("hand_Buy").GetComponent<RectTransform>().anchoredPosition.x));
+        game.Do("call coffin_Buy Buy", "call formBuy Buy");
         Assert.True(Main.main.player.SaveData.BoughtEverything);
     }
 }

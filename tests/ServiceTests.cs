@@ -91,10 +91,11 @@ public class ServiceTests
                 try { context = server.GetContext(); }
                 catch (HttpListenerException) { return; }
                 string path = context.Request.Url.AbsolutePath.Replace("/crosspromotion/", "");
-                byte[] body = path == "games.txt"
-                    ? System.Text.Encoding.UTF8.GetBytes("{\"Games\":[{\"Name\":\"GameFour\",\"AvatarImageName\":\"game1_icon\",\"BannerImageName\":\"game2_banner\",\"Platforms\":[{\"GamePlatform\":0}]}]}")
-                    : File.ReadAllBytes(Path.Combine(assets, path.TrimStart('/')));
-                context.Response.OutputStream.Write(body);
+                string file = Path.Combine(assets, path.TrimStart('/'));
+                if (path != "games.txt" && !File.Exists(file)) context.Response.StatusCode = 404;
+                else context.Response.OutputStream.Write(path == "games.txt"
+                    ? System.Text.Encoding.UTF8.GetBytes("{\"Games\":[{\"Name\":\"GameFour\",\"AvatarImageName\":\"game1_icon\",\"BannerImageName\":\"game2_banner\",\"Platforms\":[{\"GamePlatform\":0}]},{\"Name\":\"GameFive\",\"AvatarImageName\":\"game5_icon\",\"BannerImageName\":\"game5_banner\",\"Platforms\":[{\"GamePlatform\":5}]}]}")
+                    : File.ReadAllBytes(file));
                 context.Response.Close();
             }
         }) { IsBackground = true }.Start();
@@ -123,7 +124,9 @@ public class ServiceTests
 
         Assert.Equal(1, PlayerPrefs.GetInt("CrossUpdated"));
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners/game2_banner.png")));
-        game.Do("load crosspromotion", "wait 0.5");
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "crosspromotion/iconsbanners/game5_icon.png")));
+        server.Stop();
+        game.Do("load crosspromotion", "wait 0.5", "load crosspromotion", "wait 0.5");
         var avatar = crosspromotion_games.instance.Avatars.Single();
         Assert.Equal(("GameFour", 4, 16), (avatar.Game.Name, avatar.GameImage.sprite.texture.width, avatar.BannerSprite.texture.width));
         Application.productName = "GameFour";
@@ -150,9 +153,8 @@ public class ServiceTests
         Assert.NotEqual(bobY, bob.anchoredPosition.y);
         Assert.InRange(bob.anchoredPosition.y, 0, 20);
         bob.gameObject.SetActive(false);
-        bobY = bob.anchoredPosition.y;
         game.Do("wait 0.5");
-        Assert.Equal(bobY, bob.anchoredPosition.y);
+        Assert.Equal(0, bob.anchoredPosition.y);
 
         Main.main.StartCoroutine(Main.main.ResetEventSystem(0.2f));
         game.Do("wait 0.3");

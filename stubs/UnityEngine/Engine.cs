@@ -144,8 +144,6 @@ namespace UnityEngine
                 }
             }
             fixedAccumulator += Time.deltaTime;
-            // A frame with a key press runs a fixed step, so scripts that read keys in FixedUpdate see it.
-            if (Input.anyKey && fixedAccumulator < Time.fixedDeltaTime) fixedAccumulator = Time.fixedDeltaTime;
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
