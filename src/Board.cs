@@ -154,7 +154,7 @@ public class Board : MonoBehaviour
     private void Place(Token token, BoardTab tab)
     {
         tab.Token = token;
-        token.Anexasdoem = tab;
+        token.AnexadoEm = tab;
         token.name = "T" + tab.Coluna + "-" + tab.Linha;
         token.transform.localPosition = new Vector3(tab.Coluna * 80 - 280, tab.Linha * 80 - 280, 0);
     }
@@ -176,13 +176,13 @@ public class Board : MonoBehaviour
     public bool Swap(Token from, Token to)
     {
         if (!isPlaying() || !LevelInterface.instance.Playing || Dialogs.Modals.Count > 0 || to == null
-            || Math.Abs(from.Anexasdoem.Coluna - to.Anexasdoem.Coluna) + Math.Abs(from.Anexasdoem.Linha - to.Anexasdoem.Linha) != 1
+            || Math.Abs(from.AnexadoEm.Coluna - to.AnexadoEm.Coluna) + Math.Abs(from.AnexadoEm.Linha - to.AnexadoEm.Linha) != 1
             || !Swappable(from) || !Swappable(to) || !HasMovementsAvailable() || !HasTimeLeft())
         {
             return false;
         }
 
-        BoardTab tabFrom = from.Anexasdoem, tabTo = to.Anexasdoem;
+        BoardTab tabFrom = from.AnexadoEm, tabTo = to.AnexadoEm;
         Place(from, tabTo);
         Place(to, tabFrom);
         if (Matches().Count == 0)
@@ -254,7 +254,7 @@ public class Board : MonoBehaviour
     /// </summary>
     private void Clear(Token t)
     {
-        BoardTab tab = t.Anexasdoem;
+        BoardTab tab = t.AnexadoEm;
         if (t.PresoPattern != TabObstacle.None)
         {
             Count(t.PresoPattern == TabObstacle.Chain ? Objectives.Chain : Objectives.Ice);
@@ -304,7 +304,7 @@ public class Board : MonoBehaviour
 
     private void Remove(Token t)
     {
-        t.Anexasdoem.Token = null;
+        t.AnexadoEm.Token = null;
         TokenList.Remove(t);
         Destroy(t.gameObject);
     }
@@ -351,7 +351,7 @@ public class Board : MonoBehaviour
     /// </summary>
     private bool CollectChests()
     {
-        Token chest = TokenList.FirstOrDefault(t => t.Info.TipoToken == TipoToken.LevelItem && t.Anexasdoem.Linha == 0);
+        Token chest = TokenList.FirstOrDefault(t => t.Info.TipoToken == TipoToken.LevelItem && t.AnexadoEm.Linha == 0);
         if (chest == null)
         {
             return false;

@@ -75,24 +75,24 @@ public class LevelPowerUpBar : MonoBehaviour {
 
 						Token tkprox;
 						if(ActivePowerUp.PowerUpSave.Level >= 2){
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna - 1, TokenEmFoco.Anexasdoem.Linha);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna - 1, TokenEmFoco.AnexadoEm.Linha);
 							if(tkprox != null && tkprox.Info.TipoToken == TipoToken.Token && tkprox.PresoPattern == TabObstacle.None){
 								TokensAfetados.Add (tkprox);
 							}
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna + 1, TokenEmFoco.Anexasdoem.Linha);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna + 1, TokenEmFoco.AnexadoEm.Linha);
 							if(tkprox != null && tkprox.Info.TipoToken == TipoToken.Token && tkprox.PresoPattern == TabObstacle.None){
 								TokensAfetados.Add (tkprox);
 							}
 						}
 
 						if(ActivePowerUp.PowerUpSave.Level >= 3){
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna, TokenEmFoco.Anexasdoem.Linha - 1);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna, TokenEmFoco.AnexadoEm.Linha - 1);
 							if(tkprox != null && tkprox.Info.TipoToken == TipoToken.Token && tkprox.PresoPattern == TabObstacle.None){
 								// Insert(0) puts the Linha-1 neighbour first, so at level 3 the
 								// order is Linha-1, focus, left, right, Linha+1.
 								TokensAfetados.Insert(0, tkprox);
 							}
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna, TokenEmFoco.Anexasdoem.Linha + 1);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna, TokenEmFoco.AnexadoEm.Linha + 1);
 							if(tkprox != null && tkprox.Info.TipoToken == TipoToken.Token && tkprox.PresoPattern == TabObstacle.None){
 								TokensAfetados.Add (tkprox);
 							}
@@ -118,7 +118,7 @@ public class LevelPowerUpBar : MonoBehaviour {
 
 						Token tkprox;
 						if(ActivePowerUp.PowerUpSave.Level >= 2){
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna - 1, TokenEmFoco.Anexasdoem.Linha);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna - 1, TokenEmFoco.AnexadoEm.Linha);
 							if(tkprox != null){
 								// Neighbours count only if they are rock, gate or a shaped gate,
 								// so metal, chain and ice never spread the hit.
@@ -129,7 +129,7 @@ public class LevelPowerUpBar : MonoBehaviour {
 									TokensAfetados.Add (tkprox);
 								}
 							}
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna + 1, TokenEmFoco.Anexasdoem.Linha);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna + 1, TokenEmFoco.AnexadoEm.Linha);
 							if(tkprox != null){
 								if( tkprox.Info.TipoToken == TipoToken.Rock ||
 									tkprox.Info.TipoToken == TipoToken.Gate || 
@@ -141,7 +141,7 @@ public class LevelPowerUpBar : MonoBehaviour {
 						}
 						
 						if(ActivePowerUp.PowerUpSave.Level >= 3){
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna, TokenEmFoco.Anexasdoem.Linha - 1);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna, TokenEmFoco.AnexadoEm.Linha - 1);
 							if(tkprox != null){
 								if( tkprox.Info.TipoToken == TipoToken.Rock ||
 									tkprox.Info.TipoToken == TipoToken.Gate || 
@@ -150,7 +150,7 @@ public class LevelPowerUpBar : MonoBehaviour {
 									TokensAfetados.Insert(0, tkprox);
 								}
 							}
-							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.Anexasdoem.Coluna, TokenEmFoco.Anexasdoem.Linha + 1);
+							tkprox = Board.board.BoardTokenInColunaLinha (TokenEmFoco.AnexadoEm.Coluna, TokenEmFoco.AnexadoEm.Linha + 1);
 							if(tkprox != null){
 								if( tkprox.Info.TipoToken == TipoToken.Rock ||
 									tkprox.Info.TipoToken == TipoToken.Gate || 

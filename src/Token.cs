@@ -11,7 +11,7 @@ public class Token : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, I
     public int TokenID;
     public TabObstacle PresoPattern;
     public SpriteRenderer tokenSprite;
-    public BoardTab Anexasdoem;
+    public BoardTab AnexadoEm;
 
     public void OnPointerEnter(PointerEventData eventData)
     {

@@ -32,7 +32,7 @@ public class LevelTests
         Assert.Contains("Bring the chest down", game.Screen("formHelp"));
         // Colour 1 and the chest's column first, until the level is done.
         for (int i = 0; i < 18 && Board.board.isPlaying(); i++)
-            game.Move(t => t.TokenID == 1 ? 2 : t.Anexasdoem.Coluna == 3 && t.Anexasdoem.Linha < 2 ? 3 : 0);
+            game.Move(t => t.TokenID == 1 ? 2 : t.AnexadoEm.Coluna == 3 && t.AnexadoEm.Linha < 2 ? 3 : 0);
         Assert.Equal(BoardStatus.bsCompleted, Board.board.Status);
         game.Do("press Space", "wait 5");
         Assert.True(game.Active("formLevelCompleted"));

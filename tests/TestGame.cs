@@ -114,7 +114,7 @@ public sealed class TestGame : IDisposable
             {
                 var b = Board.board.BoardTokenInColunaLinha(a.Coluna + dc, a.Linha + dl);
                 if (a.Token == null || b == null || !Movable(a.Token) || !Movable(b)) continue;
-                int score = Matched(Ids(a, b.Anexasdoem)).Sum(cell => 1 + (worth?.Invoke(tabs[cell.Item1, cell.Item2].Token) ?? 0));
+                int score = Matched(Ids(a, b.AnexadoEm)).Sum(cell => 1 + (worth?.Invoke(tabs[cell.Item1, cell.Item2].Token) ?? 0));
                 if (score > bestScore) (best, bestScore) = ((a.Token.name, b.name), score);
             }
         }
@@ -151,7 +151,7 @@ public sealed class TestGame : IDisposable
         {
             var b = Board.board.BoardTokenInColunaLinha(a.Coluna + 1, a.Linha);
             if (a.Token == null || b == null || !Movable(a.Token) || !Movable(b)) continue;
-            if (Matched(Ids(a, b.Anexasdoem)).Count == 0) return (a.Token.name, b.name);
+            if (Matched(Ids(a, b.AnexadoEm)).Count == 0) return (a.Token.name, b.name);
         }
         throw new InvalidOperationException("no dead swap");
     }
