@@ -13,7 +13,7 @@ using I2.Loc;
 public class LoadingScreen : MonoBehaviour {
 	public static bool LoadingNow = false;
     public static string LevelToLoad = "mainmenu";
-	public static string LasttLevelLoaded = string.Empty;
+	public static string LastLevelLoaded = string.Empty;
 	public static string NeedBackTo = string.Empty;
 	private AsyncOperation async;
 
@@ -58,7 +58,7 @@ public class LoadingScreen : MonoBehaviour {
 	/// </summary>
 	public static void LoadLevel(string _Level){
 		if (_Level != "credits") {
-			LoadingScreen.LasttLevelLoaded = _Level;
+			LoadingScreen.LastLevelLoaded = _Level;
 		}
 		LoadingNow = true;
 		LoadingScreen.LevelToLoad = _Level;

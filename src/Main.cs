@@ -141,7 +141,7 @@ public class Main : MonoBehaviour {
     void Update() {
         if (NeedChangeResolution) {
             NeedChangeResolution = false;
-            ChangeGameRosolution();
+            ChangeGameResolution();
         }
 
         if (player != null) {
@@ -228,18 +228,18 @@ public class Main : MonoBehaviour {
 
     public IEnumerator ChangeResolutionMac(bool _fullscreen) {
         yield return new WaitForSeconds(0.2f);
-        ChangeGameRosolution();
+        ChangeGameResolution();
         yield return new WaitForSeconds(0.5f);
-        ChangeGameRosolution();
+        ChangeGameResolution();
         yield return new WaitForSeconds(1f);
-        ChangeGameRosolution();
+        ChangeGameResolution();
         // After the last reapply, windowed mode forces Screen.fullScreen off again.
         if (!main.SaveData.FullScreen) {
             Screen.fullScreen = false;
         }
     }
 
-    private void ChangeGameRosolution() {
+    private void ChangeGameResolution() {
         if (!main.SaveData.FullScreen) {
             // Windowed size is 80% of RunningResolution; for example, 1920x1080 gives 1536x864.
             Screen.SetResolution((int)(RunningResolution.x * 0.8f), (int)(RunningResolution.y * 0.8f), false);

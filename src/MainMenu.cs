@@ -46,7 +46,7 @@ public class MainMenu : MonoBehaviour
 
     void Start()
     {
-        LoadingScreen.LasttLevelLoaded = "mainmenu";
+        LoadingScreen.LastLevelLoaded = "mainmenu";
 
         // Clears the placeholder name used by the editor so the player-selection check below
         // treats it as unnamed.

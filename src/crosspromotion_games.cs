@@ -215,13 +215,13 @@ public class crosspromotion_games : MonoBehaviour
 
             if (_item.HavePlatform(Main.main.MainConfig.Publisher))
             {
-                 var _go = Instantiate(Resources.Load<GameObject>("Avatar")).GetComponent<crosspromotion_avatar>();
-                _go.name = _item.Name;
-                _go.Game = _item;
-                _go.transform.SetParent(GamesArea);
-                _go.Configure();
+                 var _avatar = Instantiate(Resources.Load<GameObject>("Avatar")).GetComponent<crosspromotion_avatar>();
+                _avatar.name = _item.Name;
+                _avatar.Game = _item;
+                _avatar.transform.SetParent(GamesArea);
+                _avatar.Configure();
 
-                Avatars.Insert(0, _go);
+                Avatars.Insert(0, _avatar);
 
                 _totalAdded ++;
             }
