@@ -94,8 +94,7 @@ public class MainConfig : MonoBehaviour
                 CheatMode = true;
             }
 
-            var customEvent = "Game Started";
-            Analytics.CustomEvent(customEvent, new Dictionary<string, object>
+            Analytics.CustomEvent("Game Started", new Dictionary<string, object>
             {
                 {"Publisher", Publisher.ToString()}
             });

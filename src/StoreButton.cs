@@ -78,7 +78,7 @@ public class StoreButton : MonoBehaviour
     }
     IEnumerator AnimateUnlock()
     {
-        yield return new WaitForSeconds(System.Convert.ToInt32(Random.Range(0, 2)));
+        yield return new WaitForSeconds(Random.Range(0, 2));
 
         MasterAudio.PlaySound("padlock_shake");
         PadLock.transform.DOShakeRotation(.5f, new Vector3(0, 0, 7), 10, 90, true);

@@ -151,7 +151,7 @@ public class formLevelCompleted : MonoBehaviour
             if (Movements < 1) {
                 lbMovements.text = Mathf.RoundToInt(Board.board.Statistics.MovementsOnLevelCompleted * Movements).ToString(); 
             } else {
-                lbMovements.text = Board.board.Statistics.MovementsOnLevelCompleted.ToString(); ;
+                lbMovements.text = Board.board.Statistics.MovementsOnLevelCompleted.ToString();
             }
             MasterAudio.PlaySound("sfx-results-number-increase");
             yield return null;
@@ -202,7 +202,7 @@ public class formLevelCompleted : MonoBehaviour
         btContinue.GetComponent<Button>().interactable = true;
 
         //Reward da fase
-        if (Main.main.player.SaveData.LevelInfo(Main.main.player.SaveData.Level).Completed || Main.main.player.SaveData.LevelInfo(Main.main.player.SaveData.Level).Completed) {
+        if (Main.main.player.SaveData.LevelInfo(Main.main.player.SaveData.Level).Completed) {
             // An already completed level shows only the chest reward, if there is one; otherwise
             // every level item takes a slot.
             if (LevelObjectives.instance.ChestObjective) {
