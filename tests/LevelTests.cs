@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 13 to 17: the level, out of moves, out of time, level completed, power-up targets.</summary>
+/// <summary>The level, out of moves, out of time, level completed, power-up targets.</summary>
 public class LevelTests
 {
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 11 and 12: the map and the school shop.</summary>
+/// <summary>The map and the school shop.</summary>
 public class MapTests
 {
     private static TestGame MapWith(Action<PlayerSaveData> prepare, params string[] settings)

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Jobs 5 to 10: main menu, options, Escape and Enter, quit, fades and blocking, cheats.</summary>
+/// <summary>Main menu, options, Escape and Enter, quit, fades and blocking, cheats.</summary>
 public class MenuTests
 {
     [Fact]

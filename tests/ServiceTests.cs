@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 18 to 21: rate prompt, in-app purchase, cross-promotion and the small parts.</summary>
+/// <summary>Rate prompt, in-app purchase, cross-promotion and the small parts.</summary>
 public class ServiceTests
 {
     [Fact]

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 4: start, save and load, language, splash and loading.</summary>
+/// <summary>Start, save and load, language, splash and loading.</summary>
 public class StartTests
 {
     [Fact]
